@@ -19,6 +19,7 @@ namespace BelroVio
     private bool HasSuccessfullyValidated = false;
     private Socket socket;
     private byte[] dataBuffer = new byte[1024];
+    internal static string ServerHost = "update.example";
 
     # region ERROR_PROPERTIES
     public delegate void ErrorEventHandler(string errorMessage);
@@ -79,7 +80,7 @@ namespace BelroVio
       Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
       try
       {
-        IAsyncResult result = socket.BeginConnect("update.example", 32643, null, null);
+        IAsyncResult result = socket.BeginConnect(ServerHost, 32643, null, null);
         bool success = result.AsyncWaitHandle.WaitOne(3000, true);
         if (!success)
         {
@@ -100,7 +101,7 @@ namespace BelroVio
         socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         this.HasSuccessfullyValidated = false;
 
-        socket.BeginConnect("update.example", 32643, new AsyncCallback(OnConnect), null);
+        socket.BeginConnect(ServerHost, 32643, new AsyncCallback(OnConnect), null);
       }
       catch (Exception e)
       {
