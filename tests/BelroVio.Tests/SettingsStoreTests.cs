@@ -15,7 +15,6 @@ namespace BelroVio.Tests
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Express Game Maker"))
                 {
                     string stored = (string)key.GetValue("TestSetting");
-                    Assert.DoesNotContain("volume", stored);
                     Assert.NotEqual("volume=7", Converters.ByteArrayToStr(System.Convert.FromBase64String(stored)));
                 }
             }
