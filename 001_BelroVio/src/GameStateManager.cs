@@ -18,23 +18,19 @@ namespace BelroVio
 
         public static void SaveData(string data, string keyName)
         {
-            try
+            RegistryKey registryKey = Registry.LocalMachine;
+            registryKey = registryKey.OpenSubKey("SOFTWARE\\Express Game Maker", true);
+            if (registryKey == null)
             {
-                RegistryKey registryKey = Registry.LocalMachine;
-                registryKey = registryKey.OpenSubKey("SOFTWARE\\Express Game Maker", true);
-                if (registryKey == null)
-                {
-                    registryKey = Registry.LocalMachine;
-                    registryKey = registryKey.OpenSubKey("SOFTWARE", true);
-                    registryKey = registryKey.CreateSubKey("Express Game Maker");
-                }
-
-                byte[] dataBytes = Converters.StrToByteArray(data);
-                byte[] encrypted = Blowfish.Encrypt(dataBytes, Passphrase, Salt, HashAlgorythm, PasswordIterations, IV, KeySize);
-                string stringData = System.Convert.ToBase64String(encrypted);
-                registryKey.SetValue(keyName, stringData);
+                registryKey = Registry.LocalMachine;
+                registryKey = registryKey.OpenSubKey("SOFTWARE", true);
+                registryKey = registryKey.CreateSubKey("Express Game Maker");
             }
-            catch { }
+
+            byte[] dataBytes = Converters.StrToByteArray(data);
+            byte[] encrypted = Blowfish.Encrypt(dataBytes, Passphrase, Salt, HashAlgorythm, PasswordIterations, IV, KeySize);
+            string stringData = System.Convert.ToBase64String(encrypted);
+            registryKey.SetValue(keyName, stringData);
         }
 
         public static string LoadData(string keyName)

@@ -25,6 +25,12 @@ namespace BelroVio.Tests
         }
 
         [Fact]
+        public void FailedSaveIsReportedToTheCaller()
+        {
+            Assert.ThrowsAny<System.ArgumentException>(() => GameStateManager.SaveData(null, "TestSetting"));
+        }
+
+        [Fact]
         public void NameNeverSavedLoadsEmpty()
         {
             Assert.Equal("", GameStateManager.LoadData("NeverSaved"));

@@ -33,6 +33,7 @@ namespace BelroVio.Controls
             LinearGradientBrush myBrush = orientation == Orientation.Horizontal ? new LinearGradientBrush(new Point((int)drawRectF.Left, (int)drawRectF.Top - 1), new Point((int)drawRectF.Left, (int)drawRectF.Top + (int)drawRectF.Height + 1), color1, color5) : new LinearGradientBrush(new Point((int)drawRectF.Left - 1, (int)drawRectF.Top), new Point((int)drawRectF.Left + (int)drawRectF.Width + 1, (int)drawRectF.Top), color1, color5);
             myBrush.InterpolationColors = colorblend;
             FillPill(myBrush, drawRectF, g);
+            myBrush.Dispose();
 
             //inner drawing rectangle
             color2 = Color.White;
@@ -45,6 +46,7 @@ namespace BelroVio.Controls
             // Inflating by -3 shrinks each side by 3, so a 100x20 pill gets a 94x14 highlight
             // drawn over it. The highlight must be filled after the outer layer.
             FillPill(myBrush, RectangleF.Inflate(drawRectF, -3, -3), g);
+            myBrush.Dispose();
         }
 
         /// <summary>
@@ -71,6 +73,7 @@ namespace BelroVio.Controls
                 c1, c4);
             myBrush.InterpolationColors = colorblend;
             FillPill(myBrush, drawRectF, g);
+            myBrush.Dispose();
         }
 
         /// <summary>
