@@ -50,8 +50,7 @@ namespace BelroVio
         {
             string str = ByteArrayToStr(byteArray);
             // Throws on text that is not an integer or is outside int range.
-            int i = int.Parse(str);
-            return i;
+            return int.Parse(str);
         }
 
         public static byte[] StrToByteArray(string str)
@@ -69,8 +68,7 @@ namespace BelroVio
         public static byte IntToByte(int no)
         {
             // Values outside 0..255 throw an OverflowException rather than being truncated.
-            byte result = byte.Parse(no.ToString());
-            return result;
+            return byte.Parse(no.ToString());
         }
     }
 }
