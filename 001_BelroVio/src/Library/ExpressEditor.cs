@@ -32,7 +32,7 @@ namespace BelroVio.Library
         public ParticleEmitterProperty1 InitialSpeed = new ParticleEmitterProperty1(0, 0, 0);
 
         // LifeTime of particle (Base, +/-Offset)
-        public ParticleEmitterPropertyTime1 LifeTime = new ParticleEmitterPropertyTime1(new TimeSpan(0, 0, 0, 0, 30), new TimeSpan(0, 0, 0, 0, 0));
+        public ParticleEmitterPropertyTime1 LifeTime = new ParticleEmitterPropertyTime1(new TimeSpan(0, 0, 0, 0, 30), TimeSpan.Zero);
 
         // Float value that affects initial speed over time
         public float GravityMagnitude;
@@ -128,7 +128,7 @@ namespace BelroVio.Library
             Single minVal = Base - Offset;
             Single maxVal = Base + Offset;
             // Increase plays no part in the value returned here.
-            return (Single)minVal + (float)rand.NextDouble() * (maxVal - minVal);
+            return minVal + (float)rand.NextDouble() * (maxVal - minVal);
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace BelroVio.Library
             Single maxVal = Base + Offset;
             // The cast truncates the fraction. Base 100 with Offset 10 and a draw of 0.55 gives 90
             // + 11 = 101.
-            return (Byte)((Single)minVal + (float)rand.NextDouble() * (maxVal - minVal));
+            return (Byte)(minVal + (float)rand.NextDouble() * (maxVal - minVal));
         }
 
         public void Reset()
